@@ -1,0 +1,5 @@
+namespace Alrotec.XEngine.Input.Pattern
+{
+    // The pattern matched event
+    public delegate void PatternMatchedMethod();
+}

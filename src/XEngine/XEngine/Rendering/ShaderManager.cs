@@ -1,0 +1,107 @@
+using System.Collections.Generic;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using Alrotec.XEngine.Rendering;
+
+namespace Alrotec.XEngine.Rendering
+{
+    public class ShaderManager
+    {
+        private Vector4 ambientColor = new Vector4(0.8f, 0.8f, 0.8f, 1);
+
+        public Vector4 AmbientColor
+        {
+            get { return ambientColor; }
+            set { ambientColor = value; }
+        }
+
+        private float shadowMaxDepth = 200.0f;
+
+        public float ShadowMapDepth
+        {
+            get { return shadowMaxDepth; }
+            set { shadowMaxDepth = value; }
+        }
+        
+
+        private Engine.LoadDelegate loadTickHandler;
+        public event Engine.LoadDelegate OnLoadTick
+        {
+            add { lock (this) { loadTickHandler += value; } }
+            remove { lock (this) { loadTickHandler -= value; } }
+        }
+
+        public Shader LoadShader(string shaderHanlder, string shaderAsset)
+        {
+            Shader newShader = new Shader(shaderAsset);
+            loadedShaders.Add(newShader);
+            return newShader;
+        }
+
+        private List<Shader> loadedShaders = new List<Shader>();
+
+        internal void LoadGraphicsContent(GraphicsDevice graphicsDevice, Microsoft.Xna.Framework.Content.ContentManager contentManager)
+        {
+            foreach (Shader shader in loadedShaders)
+            {
+                shader.LoadGraphicsContent(graphicsDevice, contentManager);
+                if (loadTickHandler != null)
+                    loadTickHandler();
+            }
+        }
+
+        Matrix LightWorldViewProjection = Matrix.Identity; 
+
+        internal void AplyEngineShaderParameters(Matrix worldMatrix, Microsoft.Xna.Framework.Graphics.Effect shaderEffect)
+        {
+            if (shaderEffect.Parameters["World"] != null)
+                shaderEffect.Parameters["World"].SetValue(worldMatrix);
+
+            if (shaderEffect.Parameters["View"] != null)
+                shaderEffect.Parameters["View"].SetValue(Engine.Instance.CameraManager.ActiveCamera.ViewMatrix);
+
+            if (shaderEffect.Parameters["Projection"] != null)
+                shaderEffect.Parameters["Projection"].SetValue(Engine.Instance.CameraManager.ActiveCamera.ProjectionMatrix);
+
+            if (shaderEffect.Parameters["EyePosition"] != null)
+                shaderEffect.Parameters["EyePosition"].SetValue(Engine.Instance.CameraManager.ActiveCamera.EyePosition);
+
+            Light light1 = Engine.Instance.SceneManager.GetClosestLight(worldMatrix,false);
+            Light light2 = Engine.Instance.SceneManager.GetClosestLight(worldMatrix, true);
+            if (light1 != null)
+            {
+                if (shaderEffect.Parameters["LightPosition"] != null)
+                    shaderEffect.Parameters["LightPosition"].SetValue(light1.EyePosition);
+
+                if (shaderEffect.Parameters["LightDiffuseColor"] != null)
+                    shaderEffect.Parameters["LightDiffuseColor"].SetValue(light1.DiffuseColor);
+
+                if (shaderEffect.Parameters["LightColor"] != null)
+                    shaderEffect.Parameters["LightColor"].SetValue(light1.DiffuseColor);
+
+                if (shaderEffect.Parameters["LightSpecularColor"] != null)
+                    shaderEffect.Parameters["LightSpecularColor"].SetValue(light1.SpecularColor);
+            }
+
+            if (light2 != null)
+            {
+                if (shaderEffect.Parameters["LightWorldViewProjection"] != null)
+                {
+                    shaderEffect.Parameters["LightWorldViewProjection"].SetValue(worldMatrix * // model space to world space
+                        Matrix.CreateLookAt(light2.EyePosition, light2.ZAxis, light2.YAxis) * // world space to light space
+                        Engine.Instance.CameraManager.ActiveCamera.ProjectionMatrix); // light space to projection space
+                }
+            }
+
+            if (shaderEffect.Parameters["MaxDepth"] != null)
+                shaderEffect.Parameters["MaxDepth"].SetValue(ShadowMapDepth);
+
+            if (shaderEffect.Parameters["ShadowMap"] != null)
+                shaderEffect.Parameters["ShadowMap"].SetValue(Engine.Instance.ShadowMapTexture);
+
+            if (shaderEffect.Parameters["AmbientLightColor"] != null)
+                shaderEffect.Parameters["AmbientLightColor"].SetValue(ambientColor);
+
+        }
+    }
+}
