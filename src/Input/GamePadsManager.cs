@@ -6,17 +6,6 @@ using Microsoft.Xna.Framework.Content;
 
 namespace Alrotec.XEngine.Input
 {
-    /// <summary>
-    /// This is the delegate to manage the methods associated with the BeforePadsUpdate event
-    /// </summary>
-    /// <param name="elapsedtime">The time elapsed since the last update</param>
-    public delegate void BeforePadsUpdate(float  elapsedtime);
-    /// <summary>
-    /// This is the delegate to manage the methods associated with the AfterPadsUpdate event
-    /// </summary>
-    /// <param name="elapsedtime">The time elapsed since the last update</param>
-    public delegate void AfterPadsUpdate(float elapsedtime);
-
     public class GamePadsManager
     {
         #region Data

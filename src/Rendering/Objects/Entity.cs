@@ -83,6 +83,25 @@ namespace Alrotec.XEngine.Rendering.Objects
             
         }
 
+        public void Render(Matrix worldMatrix, GraphicsDevice myDevice, bool isShadowMode)
+        {
+            meshShader.InjectParameters(worldMatrix);
+
+            //select technique to use
+            if (isShadowMode)
+                meshShader.Effect.CurrentTechnique = meshShader.Effect.Techniques["ShadowMap"];
+            else
+                meshShader.Effect.CurrentTechnique = meshShader.Effect.Techniques[0];
+
+            foreach (ModelMesh mesh in meshModel.Meshes)
+            {
+                foreach (ModelMeshPart part in mesh.MeshParts)
+                    part.Effect = meshShader.Effect;
+
+                mesh.Draw();
+            }
+        }
+
         #region Effect Operations
 
         /// <summary>
