@@ -1,4 +1,5 @@
 using Alrotec.XEngine.Screen.Controls;
+using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Content;
 
@@ -9,6 +10,7 @@ namespace Alrotec.XEngine.Debug
         protected override void OnRender(GraphicsDevice device, SpriteBatch spriteBatch)
         {
             base.OnRender(device, spriteBatch);
+            spriteBatch.Draw(Engine.Instance.ShadowMapTexture, Rect, null, Color.White);
         }
     }
 }

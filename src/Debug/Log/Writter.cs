@@ -160,6 +160,15 @@ namespace Alrotec.XEngine.Debug.Log
 
         public void Flush()
         {
+            foregroundBatch.Begin();
+            foreach (TextOnScreen text in texts.Values)
+            {
+                foregroundBatch.DrawString(font, text.Text, text.Position, text.Color);
+            }
+            foregroundBatch.End();
+
+            texts.Clear();
+            currentPosition = iniPosition;
         }
         #endregion
     }
