@@ -38,6 +38,7 @@ namespace XEngine.Tests
                 Engine.Instance.Components.Add(new StopAfterFrames(this));
             };
             Engine.Instance.Run();
+            Engine.Instance.Components.Clear();
             RunDrawList = new List<DrawnItem>(Device.DrawList);
             Device.DrawList.Clear();
         }

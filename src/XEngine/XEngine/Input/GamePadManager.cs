@@ -51,8 +51,6 @@ namespace Alrotec.XEngine.Input
 
             if (beforeUpdateHandler != null)
                 beforeUpdateHandler(state);
-                    
-            patterns.Match(this.state, elapsedTime);
 
             if (afterUpdateHandler != null)
                 afterUpdateHandler(state);
