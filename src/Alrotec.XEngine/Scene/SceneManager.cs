@@ -89,7 +89,7 @@ namespace Alrotec.XEngine.Scene
 
             foreach (Light l in callback)
             {
-                float dist = (l.EyePosition + worldMatrix.Translation).Length();
+                float dist = (l.EyePosition - worldMatrix.Translation).Length();
                 if (distance == -1)
                 {
                     distance = dist;
