@@ -64,13 +64,11 @@ namespace Alrotec.XEngine.Screen
             time *= speed;
             elapsedTime += time;
 
-            if (mustAnimate())
-            {
-                //animate keyframes
-                foreach (ControlKeyFrame myKeyFrame in keyFrames)
-                    myKeyFrame.Animate(time, elapsedTime);
-            }
-            else
+            //animate keyframes, also on the last call so that they reach their last frame
+            foreach (ControlKeyFrame myKeyFrame in keyFrames)
+                myKeyFrame.Animate(time, elapsedTime);
+
+            if (!mustAnimate())
             {
                 if(onAnimationFinished != null)
                     onAnimationFinished();
