@@ -275,7 +275,7 @@ namespace XnaDevRu.Bullet.Dynamics
             transform.Decompose(out scale, out rotation, out translation);
             o.body.Position = new JVector(translation.X, translation.Y, translation.Z);
             o.body.Orientation = new JQuaternion(rotation.X, rotation.Y, rotation.Z, rotation.W);
-            if (o.body.MotionType != Jitter2.Dynamics.MotionType.Dynamic)
+            if (o.body.MotionType == Jitter2.Dynamics.MotionType.Kinematic)
                 o.body.Velocity = JVector.Zero;
         }
     }
