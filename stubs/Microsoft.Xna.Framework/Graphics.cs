@@ -15,8 +15,8 @@ namespace Microsoft.Xna.Framework.Graphics
     public enum ResourceUsage { WriteOnly }
     public enum ResourceManagementMode { Automatic }
     public enum SpriteBlendMode { None, AlphaBlend }
-    public enum SpriteSortMode { Deferred, Immediate }
-    public enum SaveStateMode { None, SaveState }
+    public enum SpriteSortMode { Immediate = 1 }
+    public enum SaveStateMode { SaveState = 1 }
     public enum SpriteEffects { None }
 
     /// <summary>One thing the device was asked to draw: Kind is Clear, Sprite, String, Mesh or Primitives.</summary>

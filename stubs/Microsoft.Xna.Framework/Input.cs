@@ -51,16 +51,11 @@ namespace Microsoft.Xna.Framework.Input
             states[playerIndex] = state;
         }
 
-        public static GamePadState GetState(PlayerIndex playerIndex)
+        public static GamePadState GetState(PlayerIndex playerIndex, GamePadDeadZone deadZone)
         {
             GamePadState state;
             states.TryGetValue(playerIndex, out state);
             return state;
-        }
-
-        public static GamePadState GetState(PlayerIndex playerIndex, GamePadDeadZone deadZone)
-        {
-            return GetState(playerIndex);
         }
     }
 

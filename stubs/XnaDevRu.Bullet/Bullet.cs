@@ -8,8 +8,8 @@ using Microsoft.Xna.Framework;
 
 namespace XnaDevRu.Bullet
 {
-    public enum CollisionFlags { None = 0, KinematicObject = 2 }
-    public enum ActivationState { ActiveTag = 1, DisableDeactivation = 4 }
+    public enum CollisionFlags { KinematicObject = 2 }
+    public enum ActivationState { DisableDeactivation = 4 }
 
     public class CollisionDispatcher { }
     public class OverlappingPairCache { }
@@ -243,16 +243,15 @@ namespace XnaDevRu.Bullet.Dynamics
         }
 
         /// <summary>Advances the world by timeStep seconds, in steps of at most 1/60 s; 0 moves nothing.</summary>
-        public int StepSimulation(float timeStep)
+        public void StepSimulation(float timeStep)
         {
-            int steps = 0;
             foreach (CollisionObject o in objects)
             {
                 Matrix? move = o.TakeMove();
                 if (move.HasValue)
                     MoveBody(o, move.Value);
             }
-            for (; timeStep > 0; timeStep -= MaxStep, steps++)
+            for (; timeStep > 0; timeStep -= MaxStep)
                 world.Step(Math.Min(timeStep, MaxStep), false);
             foreach (CollisionObject o in objects)
             {
@@ -260,7 +259,6 @@ namespace XnaDevRu.Bullet.Dynamics
                 JVector p = o.body.Position;
                 o.SetPose(Matrix.CreateFromQuaternion(new Quaternion(q.X, q.Y, q.Z, q.W)) * Matrix.CreateTranslation(new Vector3(p.X, p.Y, p.Z)));
             }
-            return steps;
         }
 
         public void Dispose(bool disposing)

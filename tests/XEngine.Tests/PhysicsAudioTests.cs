@@ -72,6 +72,31 @@ namespace XEngine.Tests
         }
 
         [Fact]
+        public void NewWorldTakesTheGravitySetAndRemovedObjectsStandStill()
+        {
+            Physics.Gravity = new Vector3(0, -10, 0);
+            Physics.CreatePhysicsWorld();
+            SceneNode node = Node(Engine.Instance.SceneManager.RootNode, new Vector3(4000, 0, 0));
+            CollisionObject body = Physics.CreateCollisionObject(node, 1, new BoxShape(Vector3.One), CollisionNode.TransformType.PhysicsDriven);
+
+            Frames(60);
+            float fallen = node.Position.Y;
+            Physics.RemoveCollisionObject(body);
+            Frames(10);
+            float removed = node.Position.Y;
+            Physics.AddCollisionObject(body);
+            Frames(10);
+
+            Physics.DestroyObject(body);
+            node.Destroy();
+            Physics.Gravity = new Vector3(0, -50, 0);
+            Physics.CreatePhysicsWorld();
+            Assert.InRange(fallen, -5.2f, -4.8f);
+            Assert.Equal(fallen, removed);
+            Assert.True(node.Position.Y < removed);
+        }
+
+        [Fact]
         public void PhysicsDrivenNodeWhoseParentIsNotTheRootIsRefused()
         {
             SceneNode parent = Engine.Instance.SceneManager.RootNode.CreateChildSceneNode();

@@ -20,7 +20,7 @@ namespace XEngine.Tests
 
         private static void AssertNear(Vector3 expected, Vector3 actual)
         {
-            Assert.True((expected - actual).Length() < 1e-4f, "expected " + expected + ", got " + actual);
+            Assert.True((expected - actual).Length() < 1e-4f);
         }
 
         private static List<DrawnItem> MeshesDrawn(List<DrawnItem> frame, Model model)

@@ -27,6 +27,15 @@ namespace XEngine.Tests
         class MenuForm : Form
         {
             public List<FormKeys> Keys = new List<FormKeys>();
+
+            public MenuForm()
+            {
+                X = 100;
+                Y = 50;
+                Width = 400;
+                Height = 300;
+            }
+
             public override void OnKeyPress(FormKeys key) { Keys.Add(key); Notify("key " + key); }
         }
 
@@ -80,10 +89,6 @@ namespace XEngine.Tests
         public void FormsDrawTheirTilesAndTurnPressesIntoKeysOncePerPress()
         {
             MenuForm form = new MenuForm();
-            form.X = 100;
-            form.Y = 50;
-            form.Width = 400;
-            form.Height = 300;
             TexturedTile tile = new TexturedTile(@"Content\Textures\Blank", @"Content\Shaders\Blank");
             tile.DockMode = ScreenControl.DockingModes.Fill;
             tile.AlphaFactor = 0.5f;
@@ -146,10 +151,6 @@ namespace XEngine.Tests
         public void ChildRectDocksInsideItsParentForEveryMode()
         {
             MenuForm form = new MenuForm();
-            form.X = 100;
-            form.Y = 50;
-            form.Width = 400;
-            form.Height = 300;
             TexturedTile tile = new TexturedTile(null, null);
             tile.X = 5;
             tile.Y = 6;
