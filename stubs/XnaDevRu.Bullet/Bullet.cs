@@ -225,7 +225,6 @@ namespace XnaDevRu.Bullet.Dynamics
             Jitter2.Dynamics.RigidBody body = world.CreateRigidBody();
             body.AddShape(collisionObject.shape.CreateJitterShape());
             collisionObject.body = body;
-            collisionObject.moved = true;
             collisionObject.ApplyMotionType();
             if (collisionObject is RigidBody)
                 ((RigidBody)collisionObject).ApplyMaterial();
