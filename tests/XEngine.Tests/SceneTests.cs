@@ -144,6 +144,8 @@ namespace XEngine.Tests
 
             Assert.Same(camera, active);
             Assert.Same(camera, Engine.Instance.CameraManager.GetCamera("test"));
+            Assert.Equal(1f, camera.ProjectionMatrix.M11, 4);
+            Assert.Equal(16 / 9f, camera.ProjectionMatrix.M22, 4);
             Assert.Equal(-1f, camera.ProjectionMatrix.M34);
             Assert.Equal(2 * 1000f / (1 - 1000f), camera.ProjectionMatrix.M43);
             Assert.Equal(Matrix.CreateLookAt(new Vector3(0, 0, 10), Vector3.Zero, Vector3.UnitY), lookAt);

@@ -98,8 +98,8 @@ namespace Alrotec.XEngine.Rendering {
 			float yScale = 1.0f / aspect;
 			float fovy = 2 * (float)System.Math.Atan(yScale / xScale);
 
-			float f = 1.0f / (float)System.Math.Tan(0.5f * fovy);
-			float a = f / yScale;
+			float a = 1.0f / (float)System.Math.Tan(0.5f * fovy);
+			float f = a * yScale;
 
 			projMatrix.M11 = f;
 			projMatrix.M12 = 0f;
