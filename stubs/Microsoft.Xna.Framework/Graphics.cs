@@ -181,10 +181,12 @@ namespace Microsoft.Xna.Framework.Graphics
             data = MemoryMarshal.AsBytes(values.AsSpan()).ToArray();
         }
 
-        public void GetData<T>(T[] values) where T : struct
+        /// <summary>Reads elementCount elements, one every vertexStride bytes from offsetInBytes on.</summary>
+        public void GetData<T>(int offsetInBytes, T[] values, int startIndex, int elementCount, int vertexStride) where T : struct
         {
-            Span<byte> target = MemoryMarshal.AsBytes(values.AsSpan());
-            data.AsSpan(0, Math.Min(data.Length, target.Length)).CopyTo(target);
+            int size = Marshal.SizeOf<T>();
+            for (int i = 0; i < elementCount; i++)
+                values[startIndex + i] = MemoryMarshal.Read<T>(data.AsSpan(offsetInBytes + i * vertexStride, size));
         }
     }
 
@@ -317,6 +319,8 @@ namespace Microsoft.Xna.Framework.Graphics
         private int numVertices;
         internal ModelMeshPart(int numVertices, Effect effect) { this.numVertices = numVertices; Effect = effect; }
         public int VertexStride { get { return 12; } }
+        public int StreamOffset { get { return 0; } }
+        public int BaseVertex { get { return 0; } }
         public int NumVertices { get { return numVertices; } }
         public Effect Effect { get; set; }
     }

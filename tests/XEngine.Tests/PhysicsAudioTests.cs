@@ -72,7 +72,7 @@ namespace XEngine.Tests
         }
 
         [Fact]
-        public void NewWorldTakesTheGravitySetAndRemovedObjectsStandStill()
+        public void NewAndLiveWorldsTakeTheGravitySetAndRemovedObjectsStandStill()
         {
             Physics.Gravity = new Vector3(0, -10, 0);
             Physics.CreatePhysicsWorld();
@@ -86,6 +86,9 @@ namespace XEngine.Tests
             float removed = node.Position.Y;
             Physics.AddCollisionObject(body);
             Frames(10);
+            float readded = node.Position.Y;
+            Physics.Gravity = new Vector3(0, 50, 0);
+            Frames(30);
 
             Physics.DestroyObject(body);
             node.Destroy();
@@ -93,7 +96,32 @@ namespace XEngine.Tests
             Physics.CreatePhysicsWorld();
             Assert.InRange(fallen, -5.2f, -4.8f);
             Assert.Equal(fallen, removed);
-            Assert.True(node.Position.Y < removed);
+            Assert.True(readded < removed);
+            Assert.True(node.Position.Y > readded);
+        }
+
+        [Fact]
+        public void BodiesOfARotatedNodeStartWhereTheNodeIs()
+        {
+            Quaternion quarterTurn = new Quaternion(0, (float)Math.Sin(Math.PI / 4), 0, (float)Math.Cos(Math.PI / 4));
+            SceneNode kinematicNode = Engine.Instance.SceneManager.RootNode.CreateChildSceneNode();
+            SceneNode staticNode = Engine.Instance.SceneManager.RootNode.CreateChildSceneNode();
+            kinematicNode.Rotation = staticNode.Rotation = quarterTurn;
+            kinematicNode.Position = new Vector3(5000, 0, 0);
+            staticNode.Position = new Vector3(5000, 0, 10);
+            Engine.Instance.SceneManager.Update();
+
+            CollisionObject kinematic = Physics.CreateKinematicObject(kinematicNode, 1, new BoxShape(Vector3.One));
+            Vector3 kinematicAt = kinematic.WorldTransform.Translation;
+            CollisionObject fixedBody = Physics.CreateCollisionObject(staticNode, 0, new BoxShape(Vector3.One), CollisionNode.TransformType.PhysicsDriven);
+            Frames(1);
+
+            Physics.DestroyObject(kinematic);
+            Physics.DestroyObject(fixedBody);
+            kinematicNode.Destroy();
+            staticNode.Destroy();
+            Assert.True((kinematicAt - new Vector3(5000, 0, 0)).Length() < 1e-3f);
+            Assert.True((staticNode.Position - new Vector3(5000, 0, 10)).Length() < 1e-3f);
         }
 
         [Fact]

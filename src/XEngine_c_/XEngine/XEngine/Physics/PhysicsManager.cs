@@ -37,6 +37,7 @@ namespace Alrotec.XEngine.Physics
             set
             {
                 this.gravity = value;
+                world.Gravity = gravity;
             }
         }
 
@@ -127,8 +128,8 @@ namespace Alrotec.XEngine.Physics
             linkedSceneNode.WorldMatrix.Decompose(out scale, out qRot, out translation);
             Matrix s = Matrix.Identity;
 
-            s.Translation = translation;
             s = Matrix.Transform(s, qRot);
+            s.Translation = translation;
 
             RigidBody rigidBody = CreateRigidBody(mass, s, shape);
             rigidBody.SetDamping(.3f, .3f);
@@ -150,8 +151,8 @@ namespace Alrotec.XEngine.Physics
             linkedSceneNode.WorldMatrix.Decompose(out scale, out qRot, out translation);
             Matrix s = Matrix.Identity;
 
-            s.Translation = translation;
             s = Matrix.Transform(s, qRot);
+            s.Translation = translation;
 
             RigidBody rigidBody = CreateRigidBody(mass, s, shape);
             rigidBody.SetDamping(.0003f, .0003f);
@@ -238,7 +239,7 @@ namespace Alrotec.XEngine.Physics
                     int vertexStride = meshPart.VertexStride;
                     int vertexBufferSize = meshPart.NumVertices;
                     byte[] vertexData = new byte[vertexStride * vertexBufferSize];
-                    mesh.VertexBuffer.GetData(vertexData);
+                    mesh.VertexBuffer.GetData(meshPart.StreamOffset + meshPart.BaseVertex * vertexStride, vertexData, 0, vertexData.Length, 1);
 
                     for (int i = 0; i < vertexData.Length; i += vertexStride)
                     {
