@@ -37,12 +37,12 @@ namespace Alrotec.XEngine.Audio
             return audioPackage;
         }
 
-        public void UnloadAudioPackage(string p)
+        public void UnloadAudioPackage(string packageId)
         {
-            AudioPackage ap = GetAudioPackage(p);
+            AudioPackage ap = GetAudioPackage(packageId);
             if (ap != null)
             {
-                this.audioPackages.Remove(p);
+                this.audioPackages.Remove(packageId);
                 ap.Unload();
             }
         }

@@ -32,7 +32,7 @@ namespace Alrotec.XEngine.Rendering
 
         public void InjectParameters(Matrix worldMatrix)
         {
-            Engine.Instance.ShaderManager.AplyEngineShaderParameters(worldMatrix, shaderEffect);
+            Engine.Instance.ShaderManager.ApplyEngineShaderParameters(worldMatrix, shaderEffect);
             if (OnSetShaderParameters != null)
                 OnSetShaderParameters(shaderEffect);
         }

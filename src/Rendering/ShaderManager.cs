@@ -31,7 +31,7 @@ namespace Alrotec.XEngine.Rendering
             remove { lock (this) { loadTickHandler -= value; } }
         }
 
-        public Shader LoadShader(string shaderHanlder, string shaderAsset)
+        public Shader LoadShader(string shaderHandler, string shaderAsset)
         {
             Shader newShader = new Shader(shaderAsset);
             loadedShaders.Add(newShader);
@@ -52,7 +52,7 @@ namespace Alrotec.XEngine.Rendering
 
         Matrix LightWorldViewProjection = Matrix.Identity; 
 
-        internal void AplyEngineShaderParameters(Matrix worldMatrix, Microsoft.Xna.Framework.Graphics.Effect shaderEffect)
+        internal void ApplyEngineShaderParameters(Matrix worldMatrix, Microsoft.Xna.Framework.Graphics.Effect shaderEffect)
         {
             if (shaderEffect.Parameters["World"] != null)
                 shaderEffect.Parameters["World"].SetValue(worldMatrix);
@@ -66,29 +66,29 @@ namespace Alrotec.XEngine.Rendering
             if (shaderEffect.Parameters["EyePosition"] != null)
                 shaderEffect.Parameters["EyePosition"].SetValue(Engine.Instance.CameraManager.ActiveCamera.EyePosition);
 
-            Light light1 = Engine.Instance.SceneManager.GetClosestLight(worldMatrix,false);
-            Light light2 = Engine.Instance.SceneManager.GetClosestLight(worldMatrix, true);
-            if (light1 != null)
+            Light closestLight = Engine.Instance.SceneManager.GetClosestLight(worldMatrix,false);
+            Light closestShadowLight = Engine.Instance.SceneManager.GetClosestLight(worldMatrix, true);
+            if (closestLight != null)
             {
                 if (shaderEffect.Parameters["LightPosition"] != null)
-                    shaderEffect.Parameters["LightPosition"].SetValue(light1.EyePosition);
+                    shaderEffect.Parameters["LightPosition"].SetValue(closestLight.EyePosition);
 
                 if (shaderEffect.Parameters["LightDiffuseColor"] != null)
-                    shaderEffect.Parameters["LightDiffuseColor"].SetValue(light1.DiffuseColor);
+                    shaderEffect.Parameters["LightDiffuseColor"].SetValue(closestLight.DiffuseColor);
 
                 if (shaderEffect.Parameters["LightColor"] != null)
-                    shaderEffect.Parameters["LightColor"].SetValue(light1.DiffuseColor);
+                    shaderEffect.Parameters["LightColor"].SetValue(closestLight.DiffuseColor);
 
                 if (shaderEffect.Parameters["LightSpecularColor"] != null)
-                    shaderEffect.Parameters["LightSpecularColor"].SetValue(light1.SpecularColor);
+                    shaderEffect.Parameters["LightSpecularColor"].SetValue(closestLight.SpecularColor);
             }
 
-            if (light2 != null)
+            if (closestShadowLight != null)
             {
                 if (shaderEffect.Parameters["LightWorldViewProjection"] != null)
                 {
                     shaderEffect.Parameters["LightWorldViewProjection"].SetValue(worldMatrix * // model space to world space
-                        Matrix.CreateLookAt(light2.EyePosition, light2.ZAxis, light2.YAxis) * // world space to light space
+                        Matrix.CreateLookAt(closestShadowLight.EyePosition, closestShadowLight.ZAxis, closestShadowLight.YAxis) * // world space to light space
                         Engine.Instance.CameraManager.ActiveCamera.ProjectionMatrix); // light space to projection space
                 }
             }

@@ -82,12 +82,12 @@ namespace Alrotec.XEngine.Scene
             Light res = null;
             float distance = -1;
 
-            List<Light> callback = normalLightList;
+            List<Light> lights = normalLightList;
             if (isShadowCasting)
-                callback = shadowLightList;
+                lights = shadowLightList;
         
 
-            foreach (Light l in callback)
+            foreach (Light l in lights)
             {
                 float dist = (l.EyePosition - worldMatrix.Translation).Length();
                 if (distance == -1)

@@ -69,10 +69,10 @@ namespace Alrotec.XEngine.Input.Pattern
             return pattern;
         }
 
-        public void Destroy(GamePadPattern p)
+        public void Destroy(GamePadPattern pattern)
         {
-            patterns.Remove(p.Name);
-            p.Destroy();
+            patterns.Remove(pattern.Name);
+            pattern.Destroy();
         }
 
         #endregion

@@ -31,7 +31,7 @@ namespace Alrotec.XEngine.Rendering.Objects
                 foreach (Effect effect in mesh.Effects)
                 {
                     //danger will robinson!!! only if shader techniques use the same containers names in our engine this is okay
-                    Engine.Instance.ShaderManager.AplyEngineShaderParameters(worldMatrix, effect);
+                    Engine.Instance.ShaderManager.ApplyEngineShaderParameters(worldMatrix, effect);
                     
                     //specular parameters
                     if (effect.Parameters["SpecularPower"] != null)

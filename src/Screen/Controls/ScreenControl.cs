@@ -96,7 +96,7 @@ namespace Alrotec.XEngine.Screen.Controls {
 		public float Height { get { return height; } set { height = value; } }
 		public DockingModes DockMode { get { return dockMode; } set { dockMode = value; } }
 
-		private void conputeRect() {
+		private void computeRect() {
 
 			Rectangle parentRect = new Rectangle(
 				0,
@@ -140,7 +140,7 @@ namespace Alrotec.XEngine.Screen.Controls {
 		}
 
 
-		public Rectangle Rect { get { conputeRect(); return rect; } }
+		public Rectangle Rect { get { computeRect(); return rect; } }
 
 
 		public float LayerDepth { get { return layerDepth; } set { layerDepth = value; } }
