@@ -47,7 +47,7 @@ namespace Alrotec.XEngine.Logic
             if (elements.Count != 1)
                 throw new Exception("Parsing error: One and only one '" + groupName + "' group is required!");
 
-            XmlNode subnode = getChildNode((XmlNode)elements[0], parameterName);
+            XmlNode subnode = getChildNode(elements[0], parameterName);
             return subnode.InnerText;
         }
 
@@ -57,7 +57,7 @@ namespace Alrotec.XEngine.Logic
             if (elements.Count != 1)
                 throw new Exception("Parsing error: One and only one '" + groupName + "' group is required!");
 
-            XmlNode subnode = getChildNode((XmlNode)elements[0], parameterName);
+            XmlNode subnode = getChildNode(elements[0], parameterName);
             return int.Parse(subnode.InnerText);
         }
 
@@ -67,7 +67,7 @@ namespace Alrotec.XEngine.Logic
             if (elements.Count != 1)
                 throw new Exception("Parsing error: One and only one '" + groupName + "' group is required!");
 
-            XmlNode subnode = getChildNode((XmlNode)elements[0], parameterName);
+            XmlNode subnode = getChildNode(elements[0], parameterName);
             return float.Parse(subnode.InnerText, CultureInfo.InvariantCulture);
         }
 
@@ -77,7 +77,7 @@ namespace Alrotec.XEngine.Logic
             if (elements.Count != 1)
                 throw new Exception("Parsing error: One and only one '" + groupName + "' group is required!");
 
-            XmlNode subnode = getChildNode((XmlNode)elements[0], parameterName);
+            XmlNode subnode = getChildNode(elements[0], parameterName);
             return subnode.InnerText.ToUpper() == "TRUE";
         }
 
@@ -87,7 +87,7 @@ namespace Alrotec.XEngine.Logic
             if (elements.Count != 1)
                 throw new Exception("Parsing error: One and only one '" + groupName + "' group is required!");
 
-            XmlNode subnode = getChildNode((XmlNode)elements[0], parameterName);
+            XmlNode subnode = getChildNode(elements[0], parameterName);
             float r = float.Parse(subnode.Attributes["r"].Value, CultureInfo.InvariantCulture);
             float g = float.Parse(subnode.Attributes["g"].Value, CultureInfo.InvariantCulture);
             float b = float.Parse(subnode.Attributes["b"].Value, CultureInfo.InvariantCulture);

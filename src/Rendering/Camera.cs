@@ -145,8 +145,8 @@ namespace Alrotec.XEngine.Rendering {
 			viewMatrix.M13 = zAxis.X; viewMatrix.M23 = zAxis.Y; viewMatrix.M33 = zAxis.Z;
 			Vector3.Dot(ref zAxis, ref eye, out viewMatrix.M43); viewMatrix.M43 = -viewMatrix.M43;
 			viewMatrix.M14 = 0f; viewMatrix.M24 = 0f; viewMatrix.M34 = 0f; viewMatrix.M44 = 1f;
-			accumPitchDegrees = MathHelper.ToDegrees((float)-System.Math.Asin((double)viewMatrix.M23));
-			accumHeadingDegrees = MathHelper.ToDegrees((float)-System.Math.Atan2((double)viewMatrix.M13, (double)viewMatrix.M33));
+			accumPitchDegrees = MathHelper.ToDegrees((float)-System.Math.Asin(viewMatrix.M23));
+			accumHeadingDegrees = MathHelper.ToDegrees((float)-System.Math.Atan2(viewMatrix.M13, viewMatrix.M33));
 		}
 
 		/// <summary>

@@ -179,7 +179,6 @@ namespace Alrotec.XEngine.Input.Pattern
             XmlDocument xdoc;
             xdoc = contentManager.Load<XmlDocument>(TemplateName);
 
-            XmlElement rootNode = xdoc.DocumentElement;
             this.name = readXmlField(xdoc, "name").InnerText;
             if(xdoc.GetElementsByTagName("time").Count != 0)
                 this.time = float.Parse(readXmlField(xdoc, "time").InnerText, System.Globalization.CultureInfo.InvariantCulture);
