@@ -108,6 +108,7 @@ namespace Alrotec.XEngine.Scene
         public Camera CreateCamera(Viewport viewport, string name)
         {
             Camera camera = new Camera();
+            camera.Perspective(Camera.DEFAULT_FOVX, viewport.Width / (float)viewport.Height, Camera.DEFAULT_ZNEAR, Camera.DEFAULT_ZFAR);
             Engine.Instance.CameraManager.AddCamera(camera, name);
             return camera;
         }

@@ -126,6 +126,9 @@ namespace XEngine.Tests
         public void CamerasAndLightsLookAtAndMoveFromAPad()
         {
             Camera camera = Scene.CreateCamera(EngineFixture.Device.Viewport, "test");
+            Viewport square = new Viewport();
+            square.Width = square.Height = 600;
+            Matrix squareProjection = Scene.CreateCamera(square, "square").ProjectionMatrix;
             Engine.Instance.CameraManager.SetActiveCamera("test");
             Engine.Instance.CameraManager.SetActiveCamera("unknown");
             Camera active = Engine.Instance.CameraManager.ActiveCamera;
@@ -148,6 +151,7 @@ namespace XEngine.Tests
             Assert.Equal(16 / 9f, camera.ProjectionMatrix.M22, 4);
             Assert.Equal(-1f, camera.ProjectionMatrix.M34);
             Assert.Equal(2 * 1000f / (1 - 1000f), camera.ProjectionMatrix.M43);
+            Assert.Equal(1f, squareProjection.M22, 4);
             Assert.Equal(Matrix.CreateLookAt(new Vector3(0, 0, 10), Vector3.Zero, Vector3.UnitY), lookAt);
             AssertNear(new Vector3(0, 4, 6), camera.EyePosition);
             AssertNear(new Vector3(0, -4, -6), camera.ViewMatrix.Translation);
