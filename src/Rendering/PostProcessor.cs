@@ -30,6 +30,11 @@ namespace Alrotec.XEngine.Rendering {
 		public virtual void LoadGraphicsContent(GraphicsDevice device, ContentManager loader) {
 			// Load the shader
 			shaderEffect = loader.Load<Effect>(shaderAsset);
+			// Release the frame buffer and sprite renderer of an earlier load
+			if (renderTarget != null) {
+				renderTarget.Dispose();
+				spriteBatch.Dispose();
+			}
 			// Create the frame buffer
 			renderTarget = new RenderTarget2D(device, device.Viewport.Width, device.Viewport.Height, 1, device.DisplayMode.Format);
 			// Create the sprite renderer
@@ -117,6 +122,10 @@ namespace Alrotec.XEngine.Rendering {
 		public virtual void Destroy() {
 			if (nextProcessor != null) {
 				nextProcessor.Destroy();
+			}
+			if (renderTarget != null) {
+				renderTarget.Dispose();
+				spriteBatch.Dispose();
 			}
 			shaderEffect = null;
 			spriteBatch = null;

@@ -143,6 +143,9 @@ namespace Microsoft.Xna.Framework.Graphics
         }
 
         public Texture2D GetTexture() { return texture; }
+
+        public bool IsDisposed { get; private set; }
+        public void Dispose() { IsDisposed = true; }
     }
 
     public struct VertexElement
@@ -207,6 +210,7 @@ namespace Microsoft.Xna.Framework.Graphics
     {
         private GraphicsDevice device;
         public SpriteBatch(GraphicsDevice device) { this.device = device; }
+        public void Dispose() { }
 
         public void Begin() { }
         public void Begin(SpriteBlendMode blendMode, SpriteSortMode sortMode, SaveStateMode stateMode) { }

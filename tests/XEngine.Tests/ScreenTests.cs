@@ -70,6 +70,7 @@ namespace XEngine.Tests
 
             Effect[] chain = { last.Effect, first.Effect };
             Engine.Instance.PostProcessorManager.SetPostProcessor(null);
+            first.LoadGraphicsContent(EngineFixture.Device, content);
             first.Destroy();
             RenderTarget2D sceneTarget = frame.Single(d => d.Kind == "Clear" && d.Color.Equals(Engine.Instance.ClearColor)).Target;
             DrawnItem[] quads = frame.Where(d => d.Kind == "Sprite").ToArray();
@@ -79,6 +80,7 @@ namespace XEngine.Tests
             Assert.NotNull(quads[0].Target);
             Assert.Same(quads[0].Target.GetTexture(), quads[1].Texture);
             Assert.Null(quads[1].Target);
+            Assert.True(quads[0].Target.IsDisposed && sceneTarget.IsDisposed);
             Assert.Equal(new Rectangle(0, 0, 1280, 720), quads[1].Destination);
             Assert.Equal(chain, effects);
             Assert.Null(first.Effect);
